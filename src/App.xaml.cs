@@ -9,6 +9,11 @@ namespace Renritor
     public partial class App : Application
     {
         /// <summary>
+        /// The address that the probe GETs in App, MainPage and NoConnecation.
+        /// </summary>
+        public static string ProbeUrl { get; set; } = "https://www.google.com";
+
+        /// <summary>
         /// MainPage is set here so a page exists from the start. OnStart may then replace it with
         /// NoInternet or, after the probe, with a fresh MainPage.
         /// </summary>
@@ -62,7 +67,7 @@ namespace Renritor
                 using (var client = new System.Net.Http.HttpClient())
                 {
                     client.Timeout = TimeSpan.FromSeconds(5); // مهلة قصيرة
-                    var response = await client.GetAsync("https://www.google.com"); // يمكن تغيير الرابط لو عايز
+                    var response = await client.GetAsync(App.ProbeUrl); // يمكن تغيير الرابط لو عايز
                     return response.IsSuccessStatusCode;
                 }
             }

@@ -39,7 +39,7 @@ namespace Renritor
                 using (var client = new HttpClient())
                 {
                     client.Timeout = TimeSpan.FromSeconds(5); // مهلة قصيرة
-                    var response = await client.GetAsync("https://www.google.com"); // يمكن تغيير الرابط لو عايز
+                    var response = await client.GetAsync(App.ProbeUrl); // يمكن تغيير الرابط لو عايز
                     return response.IsSuccessStatusCode;
                 }
             }

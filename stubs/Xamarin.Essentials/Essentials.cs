@@ -1,0 +1,65 @@
+// Stand-in for Xamarin.Essentials on a phone: only what src/ calls. The host sets the network
+// state, and the launcher keeps each link that it is handed instead of opening another app.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public enum NetworkAccess
+    {
+        Unknown,
+        None,
+        Local,
+        ConstrainedInternet,
+        Internet
+    }
+
+    public class ConnectivityChangedEventArgs : EventArgs
+    {
+        public ConnectivityChangedEventArgs(NetworkAccess access)
+        {
+            NetworkAccess = access;
+        }
+
+        public NetworkAccess NetworkAccess { get; }
+    }
+
+    public static class Connectivity
+    {
+        private static NetworkAccess networkAccess = NetworkAccess.Internet;
+
+        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
+
+        /// <summary>
+        /// What the phone reports; setting another value raises ConnectivityChanged.
+        /// </summary>
+        public static NetworkAccess NetworkAccess
+        {
+            get => networkAccess;
+            set
+            {
+                if (networkAccess == value)
+                {
+                    return;
+                }
+                networkAccess = value;
+                ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(value));
+            }
+        }
+    }
+
+    public static class Launcher
+    {
+        /// <summary>
+        /// Every link handed to the launcher, oldest first.
+        /// </summary>
+        public static List<string> Opened { get; } = new List<string>();
+
+        public static Task OpenAsync(string uri)
+        {
+            Opened.Add(uri);
+            return Task.CompletedTask;
+        }
+    }
+}
