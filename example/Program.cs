@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Renritor;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -39,8 +40,9 @@ app.PropertyChanged += (s, e) =>
 };
 app.SendStart();
 
+// The next action waits until the app has done what the last one began (a probe, a retry).
 string line;
-while ((line = Console.ReadLine()) != null)
+while (WaitForIdle() && (line = Console.ReadLine()) != null)
 {
     var page = (ContentPage)app.MainPage;
     var web = page.Content as WebView;
@@ -73,6 +75,15 @@ while ((line = Console.ReadLine()) != null)
         Console.WriteLine("closed");
         return;
     }
+}
+
+bool WaitForIdle()
+{
+    while (!FormsPlatform.MainThread.Idle)
+    {
+        Thread.Sleep(10);
+    }
+    return true;
 }
 
 // Shows the app's page as a platform does; a new MainPage's web view starts at its Source.

@@ -1,5 +1,5 @@
 // Stand-in for the phone's Forms platform, what Forms.Init installs on a phone, with no renderer:
-// the main thread is whichever thread asks, and what no job reaches throws NotSupportedException.
+// a main thread, the services that the app reaches, and NotSupportedException for what no job reaches.
 using System;
 using System.IO;
 using System.Reflection;
@@ -12,11 +12,40 @@ namespace FormsPlatform
 {
     public static class Forms
     {
+        /// <summary>
+        /// Installs the platform and makes the calling thread the main thread.
+        /// </summary>
         public static void Init()
         {
             Device.PlatformServices = new PlatformServices();
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            SynchronizationContext.SetSynchronizationContext(new MainThread());
         }
+    }
+
+    /// <summary>
+    /// The phone's main thread: what an await hands back to it runs one piece at a time, and Idle
+    /// tells when no async void method begun on it (a probe, a retry) is still running.
+    /// </summary>
+    public class MainThread : SynchronizationContext
+    {
+        private static readonly object gate = new object();
+        private static int running;
+
+        public static bool Idle => Volatile.Read(ref running) == 0;
+
+        public override void Post(SendOrPostCallback d, object state) => ThreadPool.QueueUserWorkItem(_ =>
+        {
+            lock (gate)
+            {
+                SetSynchronizationContext(this);
+                d(state);
+            }
+        });
+
+        public override void OperationStarted() => Interlocked.Increment(ref running);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref running);
     }
 
     public class SystemResourcesProvider : ISystemResourcesProvider
