@@ -40,10 +40,11 @@ namespace Renritor
                         Application.Current.MainPage = new NoInternet();
                     });
                 }
-                else
+                else if (!(Application.Current.MainPage is MainPage))
                 {
                     // The OS reports internet again, so probe a real server before rebuilding the
-                    // page.
+                    // page. A MainPage already shown stays, so another connection (Wi-Fi to mobile
+                    // data) keeps the web view where the user is.
                     CheckRealInternetConnection();
                 }
             };

@@ -134,7 +134,10 @@ public class AppTests
         Connectivity.NetworkAccess = NetworkAccess.None;
         Assert.IsType<NoInternet>(app.MainPage);
         Connectivity.NetworkAccess = NetworkAccess.Internet;
-        WaitFor<MainPage>(page);
+        page = WaitFor<MainPage>(page);
+        Connectivity.NetworkAccess = NetworkAccess.Internet; // another connection: the page stays
+        WaitForIdle();
+        Assert.Same(page, app.MainPage);
         Connectivity.NetworkAccess = NetworkAccess.None;
         status = 500;
         Connectivity.NetworkAccess = NetworkAccess.Internet;

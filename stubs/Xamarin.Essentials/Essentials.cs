@@ -32,17 +32,14 @@ namespace Xamarin.Essentials
         public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
 
         /// <summary>
-        /// What the phone reports; setting another value raises ConnectivityChanged.
+        /// What the phone reports; each set raises ConnectivityChanged, as a phone does on any change of
+        /// its network: setting the same value is another connection (Wi-Fi to mobile data, say).
         /// </summary>
         public static NetworkAccess NetworkAccess
         {
             get => networkAccess;
             set
             {
-                if (networkAccess == value)
-                {
-                    return;
-                }
                 networkAccess = value;
                 ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(value));
             }
